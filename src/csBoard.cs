@@ -559,7 +559,7 @@ public class csBoard : csMobileHelper {
 			if (p.nType != now) {
 				p.ani.SetAnimationKey(Mathf.Max(
 					Mathf.Abs(p.x - zerox), Mathf.Abs(p.y - zeroy)), (p.nType == UT_WHITECHO) ?
-						csOthello.ACTION_TYPE.REVERSE_TO_BLACK : csOthello.ACTION_TYPE.REVERSE_TO_WHITE);
+						csOthello.ACTION_TYPE.WHITE2BLACK : csOthello.ACTION_TYPE.BLACK2WHITE);
 				p.nType = now;
 			}
 		}
@@ -650,7 +650,7 @@ public class csBoard : csMobileHelper {
 
 		if (GetPlayerType() == PLAYER_TYPE.NONE || IsReplay()) {
 			if (rule.isCheckmated(GetPlayerSide())) {
-				csGame.ShortMsgQue.Enqueue(new csAlarmMessage(csText.get(GetDominentSide() ? csText.Type.INFO_CHECKMATE_CHO : csText.Type.INFO_CHECKMATE_HAN), csGame.theGame.sndAccepted));
+				csGame.ShortMsgQue.Enqueue(new csAlarmMessage(csText.get(GetDominentSide() ? csText.Type.DLG_CHOWIN_BYSCORE : csText.Type.DLG_HANWIN_BYSCORE), csGame.theGame.sndAccepted));
 			}
 			else if (!rule.isThereCaptureMove(GetPlayerSide()))
 				csGame.ShortMsgQue.Enqueue(new csAlarmMessage(string.Format(csText.get(csText.Type.INFO_STALEMATE_NOMOVE), GetPlayerSideName()), csGame.theGame.sndAccepted));

@@ -27,7 +27,7 @@ public class csCity : csMobileHelper {
 	public static IEnumerator OnEvent(csText.Type nEventType) {
 		// The city number is the event's offset from CITY_NAGOYA, so the text types must list
 		// cities in table order.
-		int nType = (int) nEventType - ((int) csText.Type.CITY_NAGOYA);
+		int nType = (int) nEventType - ((int) csText.Type.CITY_SEOUL);
 		
 		if (!isOpened(nType)) {
 			// Waits until any card already on screen is gone, so only one celebration card shows
@@ -114,14 +114,14 @@ public class csCity : csMobileHelper {
 	}
 
     public static string getInfo(int nType) {
-        string[] buff = csText.get((csText.Type.CITY_NAGOYA + nType)).Split('\n');
+        string[] buff = csText.get((csText.Type.CITY_SEOUL + nType)).Split('\n');
         // City text is title and description split by a newline; a text without a newline makes
         // index 1 throw.
         return buff[1];
     }
 
     public override void Start() {
-		string[] sz = csText.get((csText.Type.CITY_NAGOYA + nType)).Split('\n');
+		string[] sz = csText.get((csText.Type.CITY_SEOUL + nType)).Split('\n');
 		float size = transform.Find("Back").renderer.bounds.size.x;
 
         if (txtTitle)

@@ -100,8 +100,8 @@ public class csOption : csMobileHelper
 		setText(txtMusic, csText.get(bMusic ? csText.Type.OPT_ON : csText.Type.OPT_OFF));
 		setText(txtEffect, csText.get(bEffect ? csText.Type.OPT_ON : csText.Type.OPT_OFF));
 		setText(txtVoice, csText.get(bVoice ? csText.Type.OPT_ON : csText.Type.OPT_OFF));
-		setText(txtView, csText.get(bTopView ? csText.Type.OPT_TOPVIEW : csText.Type.OPT_3DVIEW));
-		setText(txtMove, csText.get(bDoubleClick ? csText.Type.OPT_2MOVE : csText.Type.OPT_1MOVE));
+		setText(txtView, csText.get(bTopView ? csText.Type.OPT_TOP : csText.Type.OPT_SIDE));
+		setText(txtMove, csText.get(bDoubleClick ? csText.Type.OPT_DOUBLE : csText.Type.OPT_ONE));
 		setText(txtCheck, csText.get(bCheckAlarm ? csText.Type.OPT_ON : csText.Type.OPT_OFF));
 		setText(txtHeat, csText.get(bHeatReduce ? csText.Type.OPT_ON : csText.Type.OPT_OFF));
 		setText(txtVideoAds, csText.get(bVideoAds ? csText.Type.OPT_ON : csText.Type.OPT_OFF));

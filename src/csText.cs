@@ -478,13 +478,13 @@ public class csText {
 	/// </summary>
 	public static string get(Type type) {
 		switch(csLocale.getLocale()) {
-		case csLocale.Languages.Korean:
+		case csLocale.KO:
 			return txtRscKO[(int)type];
-		case csLocale.Languages.Japanese:
+		case csLocale.JP:
 			return txtRscJP[(int)type];
-		case csLocale.Languages.ChineseSimple:
+		case csLocale.CN:
 			return txtRscCN[(int)type];
-		case csLocale.Languages.ChineseTraditional:
+		case csLocale.TW:
 			return txtRscTW[(int)type];
 		// Any language value not listed above falls back to the English table.
 		default:
