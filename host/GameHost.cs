@@ -102,6 +102,27 @@ namespace Host
 				case "show":
 					r = Show() + "ok show";
 					break;
+				case "invited":		// the other phone's part in a Google Play room: invites, accepts, declines, sends its RID
+					bool bAccepted = a.Length > 1 && a[a.Length - 1] == "accepted";
+					string from = bAccepted ? arg.Substring(0, arg.LastIndexOf(' ')).Trim() : arg;
+					r = from.Length == 0 ? "error invited: name missing" : AfterInput("ok invited " + from + " ("
+						+ GooglePlayGames.PlayGamesPlatform.ReceiveInvitation(from, bAccepted) + (bAccepted ? ", accepted" : "") + ")");
+					break;
+				case "accepted":
+					r = GooglePlayGames.PlayGamesPlatform.OpponentJoins() ? AfterInput("ok accepted") : "error accepted: no room waits";
+					break;
+				case "declined":
+					r = GooglePlayGames.PlayGamesPlatform.RoomFails() ? AfterInput("ok declined") : "error declined: no room waits";
+					break;
+				case "peer":
+					r = GooglePlayGames.PlayGamesPlatform.ReceiveMessage(BitConverter.GetBytes(int.Parse(arg))) ? AfterInput("ok peer " + arg) : "error peer: no room is connected";
+					break;
+				case "room":
+					r = "room: " + GooglePlayGames.PlayGamesPlatform.RoomState + "\n";
+					foreach (byte[] m in GooglePlayGames.PlayGamesPlatform.Sent)
+						r += "room sent: " + (m.Length == 4 ? BitConverter.ToInt32(m, 0).ToString() : Convert.ToBase64String(m)) + "\n";
+					r += "ok room";
+					break;
 				case "quit":
 					Quit = true;
 					r = "ok quit";

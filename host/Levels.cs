@@ -61,7 +61,7 @@ namespace Host
 			Btn("MeTapsCoin", ui, 3.3f, -0.5f, m, 8910);
 			m.AdsRemoveItemAndroid = Btn("AdsRemoveItemAndroid", ui, 3.3f, -1.0f, m, 8804).gameObject;
 			m.AdsRemoveItemIOS = Btn("AdsRemoveItemIOS", ui, 3.3f, -1.0f, m, 8804).gameObject;
-			m.AdsRemovedInfo = MsText("AdsRemovedInfo", ui, 3.3f, -1.0f, "", csText.Type.NONE).gameObject;
+			m.AdsRemovedInfo = MsText("AdsRemovedInfo", ui, 3.3f, -1.0f).gameObject;
 			m.AdsRemovedInfo.SetActive(false);
 			GameObject banner = Obj("BannerHouseAds", ui, 3.3f, -1.6f);
 			Btn("OpenMarket", banner.transform, 0, 0, m, 10);
@@ -96,16 +96,16 @@ namespace Host
 				GameObject c = Obj("Champion" + (i + 1), ui, -1.5f + i * 1.5f, -1.6f);
 				csSideInfo si = c.AddComponent<csSideInfo>();
 				si.btnDisplay = Btn("Champ" + (i + 1), c.transform, 0, 0, m, 11 + i);
-				Info(si, c.transform);
+				Info(si, c.transform, "Champion" + (i + 1));
 				m.Champions[i] = si;
 			}
 		}
 
 		// A player's panel: name, nation, flag and photo (csSideInfo).
-		static void Info(csSideInfo si, Transform t)
+		static void Info(csSideInfo si, Transform t, string prefix = "")
 		{
-			si.strInfo = MsText("Name", t, 0, -0.35f);
-			si.strNation = MsText("Nation", t, 0, -0.55f);
+			si.strInfo = MsText(prefix + "Name", t, 0, -0.35f);
+			si.strNation = MsText(prefix + "Nation", t, 0, -0.55f);
 			si.tLoc = Part("Flag", t, -0.4f, 0.4f, 0.3f, 0.2f);
 			si.tProfile = Part("Photo", t, 0.3f, 0.4f, 0.3f, 0.3f);
 		}
@@ -181,7 +181,7 @@ namespace Host
 			si.bWhiteCho = bWhiteCho;
 			si.btnDisplay = Btn(name.Substring(0, 2) + "Display", go.transform, 0, 0, si, 0);
 			TMesh(name.Substring(0, 2) + "Label", si.btnDisplay.transform, 0, 0);
-			Info(si, go.transform);
+			Info(si, go.transform, name.Substring(0, 2));
 			return si;
 		}
 
@@ -199,8 +199,8 @@ namespace Host
 			c.WarnSound = Assets.sndWarn;
 			c.pfChoilgi = Assets.pfChoilgi;
 			c.ClockBody = Part("Body", t, 0, 0, 1.2f, 0.8f).gameObject;
-			c.tTime = TMesh("Time", t, 0, 0.1f, "", true).transform;
-			c.tExtend = TMesh("Extend", t, 0.45f, -0.25f, "", true).transform;
+			c.tTime = TMesh(name.Substring(0, 2) + "Time", t, 0, 0.1f, "", true).transform;
+			c.tExtend = TMesh(name.Substring(0, 2) + "Extend", t, 0.45f, -0.25f, "", true).transform;
 			c.decoLight = Part("Light", t, -0.45f, -0.25f, 0.15f, 0.15f);
 			GameObject lamp = Obj("Lamp", t, 0, 0.35f);
 			Rend(lamp, 0.2f, 0.1f, 0.02f);

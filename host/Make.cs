@@ -39,7 +39,6 @@ namespace Host
 		public static MeshRenderer Rend(GameObject go, float sx = 1, float sy = 1, float sz = 1)
 		{
 			MeshRenderer r = go.AddComponent<MeshRenderer>();
-			r.sharedMaterial = Mat(go.name);
 			go.transform.localScale = new Vector3(sx, sy, sz);
 			return r;
 		}
@@ -83,8 +82,7 @@ namespace Host
 			float w = 1.2f, float h = 0.4f, float z = -0.5f) where T : csSimpleButton
 		{
 			GameObject go = Obj(name, parent, x, y, z);
-			MeshRenderer r = go.AddComponent<MeshRenderer>();
-			r.sharedMaterial = Mat(name);
+			go.AddComponent<MeshRenderer>();
 			go.AddComponent<BoxCollider>().size = new Vector3(w, h, 0.1f);
 			T b = go.AddComponent<T>();
 			b.handler = handler;

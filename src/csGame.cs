@@ -78,6 +78,7 @@ public class csGame : csGameHelper
 		sndWarnning = Resources.Load<AudioClip>("Sound/warning");
 		sndAccepted = Resources.Load<AudioClip>("Sound/accepted");
 		sndDeclined = Resources.Load<AudioClip>("Sound/declined");
+		GooglePlayGames.PlayGamesPlatform.Instance.RegisterInvitationDelegate(OnInvitationReceived);
 	}
 
 	public override void Start() {
@@ -102,6 +103,10 @@ public class csGame : csGameHelper
 			Destroy(stAlarm.gameObject, 3);
 			if (m.clip) PlayOneShot(m.clip);
 		}
+
+		// an invitation accepted outside the game is joined on the main menu
+		if (mAcceptedInvitation != null && csMainMenu.theMain && !popup)
+			OnStartInvite();
 
 		if (MainJob.Count > 0 && (tmJobBlock -= Time.deltaTime) <= 0) {
 			switch (MainJob.Dequeue()) {
@@ -356,6 +361,7 @@ public class csGame : csGameHelper
 	#region sign-in and menu
 	public void OnStart() {
 		if (!bLoginChosen && csMainMenu.theMain) csMainMenu.theMain.showSignIn(true);
+		if (csMainMenu.theMain) csMainMenu.theMain.setInvitation(nInvitations);
 		UpdateFrameRate();
 	}
 
@@ -382,6 +388,7 @@ public class csGame : csGameHelper
 	}
 
 	public void OnSignOut() {
+		GooglePlayGames.PlayGamesPlatform.Instance.SignOut();
 		typeLogIn = LOGIN_TYPE.Anonymous;
 		bLoginChosen = false;
 		my.Name = "Guest";
@@ -401,8 +408,37 @@ public class csGame : csGameHelper
 		CallLevel((int)Game.Ingame, false);
 	}
 
+	/// <summary>
+	/// The invite button: refused to a guest or a player short of stars as the main menu says; else
+	/// joins the invitation accepted outside the game, or one from the inbox when any came, or invites.
+	/// </summary>
 	public void OnStartInvite() {
-		// issue 6
+		Invitation inv = mAcceptedInvitation;
+		mAcceptedInvitation = null;
+		if (typeLogIn == LOGIN_TYPE.Anonymous)
+			CreateDialog(DLG_TYPE.DLG_SIMPLE_TEXT, csText.get(csText.Type.GUEST_DONTDOTHAT));
+		else if (inv == null && nStar + my.Purchased < 1)
+			CreateDialog(IsRewardVideoAvailable(false) ? DLG_TYPE.DLG_CHOOSE_PLAY : DLG_TYPE.DLG_SIMPLE_TEXT, csText.get(csText.Type.GP_MATCH_NOTENOUGHSTAR));
+		else if (inv != null)
+			csRealTimeManager.AcceptInvitation(inv.InvitationId);
+		else if (nInvitations > 0) {
+			if (csMainMenu.theMain) csMainMenu.theMain.setInvitation(--nInvitations);
+			csRealTimeManager.AcceptFromInbox();
+		} else
+			csRealTimeManager.CreateWithInvitationScreen();
+	}
+
+	static int nInvitations;
+
+	/// <summary>Counts an invitation on the main menu; one accepted outside the game is kept to join.</summary>
+	void OnInvitationReceived(Invitation invitation, bool shouldAutoAccept) {
+		if (shouldAutoAccept) {
+			mAcceptedInvitation = invitation;
+			return;
+		}
+		ShortMsgQue.Enqueue(new csAlarmMessage(csText.get(csText.Type.GP_MATCH_INCOMING), sndNotice));
+		nInvitations++;
+		if (csMainMenu.theMain) csMainMenu.theMain.setInvitation(nInvitations);
 	}
 	#endregion
 

@@ -80,8 +80,5 @@ namespace UnityEngine
 
 		// Set when the game calls Application.Quit.
 		public static bool QuitRequested;
-
-		// Folder that the Google Play Games stand-in shares with other hosts on this machine for invitations and rooms.
-		public static string PlayGamesFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "playgames-standin");
 	}
 }

@@ -1,9 +1,7 @@
-// Stand-in of Google Play Games real-time multiplayer: invitations and two-player rooms shared through files in
-// EngineHost.PlayGamesFolder, so hosts on one machine can invite each other. Callbacks come on the main thread, in frames.
-using System;
+// Stand-in of Google Play Games: sign-in, one real-time room and the invitations received, in process. The other
+// phone's part (an invitation arrives, the invited one joins or the room fails, its bytes come into the room) is
+// played by the host through PlayGamesPlatform's static methods. Callbacks come at once, on the calling thread.
 using System.Collections.Generic;
-using System.IO;
-using System.Text;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.Multiplayer;
 using UnityEngine;
@@ -30,8 +28,6 @@ namespace GooglePlayGames.BasicApi.Multiplayer
 	{
 		public string ParticipantId { get; internal set; }
 		public string DisplayName { get; internal set; }
-		internal static Participant Parse(string line) { string[] p = line.Split('\t'); return new Participant { ParticipantId = p[0], DisplayName = p.Length > 1 ? p[1] : "" }; }
-		internal string Line => ParticipantId + "\t" + DisplayName;
 	}
 
 	public class Invitation
@@ -40,162 +36,67 @@ namespace GooglePlayGames.BasicApi.Multiplayer
 		public Participant Inviter { get; internal set; }
 	}
 
-	// Files: inv-ROOM (the inviter, while unanswered), acc-ROOM (the one who accepted), msg-ROOM-PID (lines to PID), left-ROOM-PID.
 	public class RealTimeMultiplayerClient
 	{
-		const double EXPIRY = 60;		// seconds an invitation waits for an answer
-		string room;
-		bool creator, connected;
-		DateTime since;
-		long read;
-		RealTimeMultiplayerListener listener;
-		Participant other;
-		readonly HashSet<string> seen = new HashSet<string>();
-		readonly List<Action> later = new List<Action>();
-		internal InvitationReceivedDelegate onInvitation;
-		DateTime nextPoll;
-
-		internal RealTimeMultiplayerClient() { Scene.perFrame += Poll; }
-
-		static string Dir { get { Directory.CreateDirectory(EngineHost.PlayGamesFolder); return EngineHost.PlayGamesFolder; } }
-		static string F(string name) => Path.Combine(Dir, name);
-		static bool Fresh(string file) => File.Exists(file) && (DateTime.UtcNow - File.GetLastWriteTimeUtc(file)).TotalSeconds < EXPIRY;
-		Participant Self => new Participant { ParticipantId = "p" + SystemInfo.deviceUniqueIdentifier.Substring(0, 12), DisplayName = Social.localUser.userName };
+		internal RealTimeMultiplayerListener listener;		// the open room's, or null
+		internal Participant other;
+		internal bool connected;
+		internal readonly List<Invitation> inbox = new List<Invitation>();
+		internal readonly List<byte[]> sent = new List<byte[]>();
 
 		public bool IsRoomConnected() => connected;
-		public Participant GetSelf() => Self;
-		public Participant GetParticipant(string participantId) => participantId == Self.ParticipantId ? Self : other != null && other.ParticipantId == participantId ? other : null;
+		public Participant GetSelf() => new Participant { ParticipantId = "p0", DisplayName = Social.localUser.userName };
+		public Participant GetParticipant(string participantId) =>
+			participantId == "p0" ? GetSelf() : other != null && other.ParticipantId == participantId ? other : null;
 
-		// The "invitation screen" posts an invitation that any other host can accept; unanswered, it lapses after a minute.
+		// The invitation screen: a room opens and waits for the invited player.
 		public void CreateWithInvitationScreen(uint minOpponents, uint maxOpponents, uint variant, RealTimeMultiplayerListener listener)
 		{
-			Reset(listener);
-			room = Guid.NewGuid().ToString("N").Substring(0, 12);
-			creator = true;
-			File.WriteAllText(F("inv-" + room), Self.Line + "\t" + variant);
-			later.Add(() => listener.OnRoomSetupProgress(20));
+			Open(listener, new Participant { ParticipantId = "p1", DisplayName = "" });
+			listener.OnRoomSetupProgress(20);
 		}
 
-		// The inbox: accepts the oldest open invitation from another player; none gives a failed room.
+		// The inbox: the user takes the earliest invitation still there; with none the room fails.
 		public void AcceptFromInbox(RealTimeMultiplayerListener listener)
 		{
-			Invitation best = null;
-			DateTime bestTime = DateTime.MaxValue;
-			foreach (Invitation i in Open())
-			{
-				DateTime t = File.GetLastWriteTimeUtc(F("inv-" + i.InvitationId));
-				if (t < bestTime) { best = i; bestTime = t; }
-			}
-			if (best != null) AcceptInvitation(best.InvitationId, listener);
-			else { Reset(listener); later.Add(() => listener.OnRoomConnected(false)); }
+			if (inbox.Count > 0) AcceptInvitation(inbox[0].InvitationId, listener);
+			else listener.OnRoomConnected(false);
 		}
 
+		// Joins the inviter's room, which connects at once; an unknown invitation fails.
 		public void AcceptInvitation(string invitationId, RealTimeMultiplayerListener listener)
 		{
-			Reset(listener);
-			string inv = F("inv-" + invitationId);
-			bool ok = false;
-			try
-			{
-				if (Fresh(inv))
-				{
-					other = Participant.Parse(File.ReadAllText(inv));
-					using (FileStream s = new FileStream(F("acc-" + invitationId), FileMode.CreateNew)) { byte[] b = Encoding.UTF8.GetBytes(Self.Line); s.Write(b, 0, b.Length); }
-					ok = true;
-				}
-			}
-			catch (IOException) { }
-			if (ok) { room = invitationId; connected = true; read = 0; }
-			later.Add(() => { if (ok) listener.OnPeersConnected(new[] { other.ParticipantId }); listener.OnRoomConnected(ok); });
+			Invitation inv = inbox.Find(i => i.InvitationId == invitationId);
+			if (inv == null) { listener.OnRoomConnected(false); return; }
+			inbox.Remove(inv);
+			Open(listener, inv.Inviter);
+			Connect();
 		}
 
 		public void LeaveRoom()
 		{
-			if (room == null) return;
-			if (creator) File.Delete(F("inv-" + room));
-			if (connected) File.WriteAllText(F("left-" + room + "-" + Self.ParticipantId), "");
 			RealTimeMultiplayerListener l = listener;
-			room = null;
-			connected = false;
 			listener = null;
-			later.Clear();
+			other = null;
+			connected = false;
 			l?.OnLeftRoom();
 		}
 
 		public void SendMessageToAll(bool reliable, byte[] data) { if (connected) SendMessage(reliable, other.ParticipantId, data); }
-		public void SendMessage(bool reliable, string participantId, byte[] data)
-		{
-			if (connected && other.ParticipantId == participantId)
-				File.AppendAllText(F("msg-" + room + "-" + participantId), Self.ParticipantId + "\t" + Convert.ToBase64String(data) + "\n");
-		}
+		public void SendMessage(bool reliable, string participantId, byte[] data) { if (connected && participantId == other.ParticipantId) sent.Add(data); }
 
-		void Reset(RealTimeMultiplayerListener l)
+		void Open(RealTimeMultiplayerListener l, Participant p)
 		{
-			if (room != null) LeaveRoom();
+			LeaveRoom();
 			listener = l;
-			creator = connected = false;
-			other = null;
-			since = DateTime.UtcNow;
+			other = p;
 		}
 
-		IEnumerable<Invitation> Open()
+		internal void Connect()
 		{
-			foreach (string f in Directory.GetFiles(Dir, "inv-*"))
-			{
-				string id = Path.GetFileName(f).Substring(4);
-				Participant p;
-				try { p = Participant.Parse(File.ReadAllText(f)); } catch (IOException) { continue; }
-				if (p.ParticipantId != Self.ParticipantId && Fresh(f) && !File.Exists(F("acc-" + id)))
-					yield return new Invitation { InvitationId = id, Inviter = p };
-			}
-		}
-
-		void Poll()
-		{
-			foreach (Action a in later.ToArray()) { later.Remove(a); a(); }
-			if (DateTime.UtcNow < nextPoll) return;
-			nextPoll = DateTime.UtcNow.AddSeconds(0.1);
-			if (onInvitation != null)
-				foreach (Invitation i in Open())
-					if (seen.Add(i.InvitationId)) onInvitation(i, false);
-			if (room == null || listener == null) return;
-			RealTimeMultiplayerListener l = listener;
-			if (creator && !connected)
-			{
-				string acc = F("acc-" + room);
-				if (File.Exists(acc))
-				{
-					try { other = Participant.Parse(File.ReadAllText(acc)); } catch (IOException) { return; }
-					File.Delete(F("inv-" + room));
-					connected = true;
-					read = 0;
-					l.OnPeersConnected(new[] { other.ParticipantId });
-					l.OnRoomConnected(true);
-				}
-				else if ((DateTime.UtcNow - since).TotalSeconds > EXPIRY) { File.Delete(F("inv-" + room)); room = null; l.OnRoomConnected(false); }
-				return;
-			}
-			if (!connected) return;
-			string box = F("msg-" + room + "-" + Self.ParticipantId);
-			if (File.Exists(box))
-				using (FileStream s = new FileStream(box, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
-				{
-					s.Seek(read, SeekOrigin.Begin);
-					string text = new StreamReader(s, Encoding.UTF8).ReadToEnd();
-					int end = text.LastIndexOf('\n') + 1;
-					read += Encoding.UTF8.GetByteCount(text.Substring(0, end));
-					foreach (string line in text.Substring(0, end).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries))
-					{
-						string[] p = line.Split('\t');
-						if (listener == l) l.OnRealTimeMessageReceived(true, p[0], Convert.FromBase64String(p[1]));
-					}
-				}
-			if (connected && File.Exists(F("left-" + room + "-" + other.ParticipantId)))
-			{
-				connected = false;
-				l.OnPeersDisconnected(new[] { other.ParticipantId });
-				l.OnParticipantLeft(other);
-			}
+			connected = true;
+			listener.OnPeersConnected(new[] { other.ParticipantId });
+			listener.OnRoomConnected(true);
 		}
 	}
 }
@@ -206,8 +107,65 @@ namespace GooglePlayGames
 	{
 		public static PlayGamesPlatform Instance { get; } = new PlayGamesPlatform();
 		public RealTimeMultiplayerClient RealTime { get; } = new RealTimeMultiplayerClient();
+		InvitationReceivedDelegate onInvitation;
+		int nInvitations;
+
 		public bool IsAuthenticated() => Social.localUser.authenticated;
-		// Called on the main thread for each open invitation from another host on this machine, once.
-		public void RegisterInvitationDelegate(InvitationReceivedDelegate deleg) => RealTime.onInvitation = deleg;
+		public void RegisterInvitationDelegate(InvitationReceivedDelegate deleg) => onInvitation = deleg;
+
+		// Signing out leaves the open room.
+		public void SignOut()
+		{
+			RealTime.LeaveRoom();
+			Social.localUser.authenticated = false;
+		}
+
+		// The host's side: the other phone.
+
+		// An invitation from name arrives; accepted: the user accepted it outside the game. Returns its id.
+		public static string ReceiveInvitation(string name, bool accepted)
+		{
+			int n = ++Instance.nInvitations;
+			Invitation inv = new Invitation { InvitationId = "inv" + n, Inviter = new Participant { ParticipantId = "p" + (n + 1), DisplayName = name } };
+			Instance.RealTime.inbox.Add(inv);
+			Instance.onInvitation?.Invoke(inv, accepted);
+			return inv.InvitationId;
+		}
+
+		// The invited player joins the waiting room, which connects. False when no room waits.
+		public static bool OpponentJoins()
+		{
+			RealTimeMultiplayerClient rt = Instance.RealTime;
+			if (rt.listener == null || rt.connected) return false;
+			rt.Connect();
+			return true;
+		}
+
+		// The waiting room fails before connecting (declined). False when no room waits.
+		public static bool RoomFails()
+		{
+			RealTimeMultiplayerClient rt = Instance.RealTime;
+			RealTimeMultiplayerListener l = rt.listener;
+			if (l == null || rt.connected) return false;
+			rt.listener = null;
+			rt.other = null;
+			l.OnRoomConnected(false);
+			return true;
+		}
+
+		// The other phone sends data into the connected room. False when none is connected.
+		public static bool ReceiveMessage(byte[] data)
+		{
+			RealTimeMultiplayerClient rt = Instance.RealTime;
+			if (!rt.connected) return false;
+			rt.listener.OnRealTimeMessageReceived(true, rt.other.ParticipantId, data);
+			return true;
+		}
+
+		// "none", "waiting" or "connected".
+		public static string RoomState => Instance.RealTime.connected ? "connected" : Instance.RealTime.listener != null ? "waiting" : "none";
+
+		// What the game sent into rooms, in order.
+		public static List<byte[]> Sent => Instance.RealTime.sent;
 	}
 }

@@ -5,7 +5,7 @@ namespace UnityEngine
 {
 	public class LocalUser
 	{
-		public bool authenticated { get; private set; }
+		public bool authenticated { get; internal set; }
 		public string userName => "Player " + SystemInfo.deviceUniqueIdentifier.Substring(0, 4);
 		public void Authenticate(Action<bool> callback) { authenticated = true; callback?.Invoke(true); }
 	}
