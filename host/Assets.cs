@@ -153,7 +153,7 @@ namespace Host
 			d.incomming = new[] { flash.AddComponent<csSimpleColorLerp>() };
 			GameObject moving = Obj("MinMotion", t, 0, 0);
 			d.buttonMotion = moving.AddComponent<csSimpleMotion>();
-			Button<csButton>("MsgMin", moving.transform, 0, 4.2f, d, 0, 2, 0.6f, -0.5f);
+			Button<csButton>("MsgMin", moving.transform, 5, 4.2f, d, 0, 2, 0.6f, -0.5f);
 			Button<csButton>("MsgBack", t, -2.5f, -3.2f, d, 1, 1.6f, 0.6f, -0.5f);
 			Button<csButton>("MsgSend", t, 0, -3.2f, d, 3, 1.6f, 0.6f, -0.5f);
 			Button<csButton>("MsgForward", t, 2.5f, -3.2f, d, 2, 1.6f, 0.6f, -0.5f);

@@ -103,10 +103,8 @@ namespace Host
 					r = Show() + "ok show";
 					break;
 				case "invited":		// the other phone's part in a Google Play room: invites, accepts, declines, sends its RID
-					bool bAccepted = a.Length > 1 && a[a.Length - 1] == "accepted";
-					string from = bAccepted ? arg.Substring(0, arg.LastIndexOf(' ')).Trim() : arg;
-					r = from.Length == 0 ? "error invited: name missing" : AfterInput("ok invited " + from + " ("
-						+ GooglePlayGames.PlayGamesPlatform.ReceiveInvitation(from, bAccepted) + (bAccepted ? ", accepted" : "") + ")");
+					r = arg == "" || arg == "accepted" ? AfterInput(("ok invited " + GooglePlayGames.PlayGamesPlatform.ReceiveInvitation(arg != "") + " " + arg).TrimEnd())
+						: "error invited: bad arguments";
 					break;
 				case "accepted":
 					r = GooglePlayGames.PlayGamesPlatform.OpponentJoins() ? AfterInput("ok accepted") : "error accepted: no room waits";

@@ -202,6 +202,7 @@ public class csBoard : csMobileHelper {
 		bgTexture.renderer.material.SetTexture("_Detail", Resources.Load<Texture>("imgBG/" + iBackgroundTile));
 		uiReplay.SetActive(IsReplay());
 		uiPlay.SetActive(!IsReplay() && csOption.bVoice && !IsLocalGame());
+		if (uiPlay.activeSelf) csMsgLogDialog.Create().transform.parent = uiPlay.transform;
 
 		GetOrigins();
 
@@ -662,7 +663,7 @@ public class csBoard : csMobileHelper {
 		if (!rule.isThereCaptureMove(GetPlayerSide())) {
 			if (rule.isCheckmated(GetPlayerSide()))
 				ReportGameResult(GetDominentSide(), QUIT_TYPE.CHECKMATE);
-			else
+			else if (GetPlayerType() != PLAYER_TYPE.REMOTE)
 				ReportSkipTurn();
 			
 			return ;

@@ -56,6 +56,7 @@ public class csGame : csGameHelper
 	public static OnTextMessage cbOnTextMessage;
 	public static Invitation mAcceptedInvitation;
 	public static bool bBlockReturnOnDisconnect;
+	static bool bFinding, bRecoveryChecked;
 
 	// screen
 	public static csDialog popup;
@@ -111,15 +112,42 @@ public class csGame : csGameHelper
 		if (MainJob.Count > 0 && (tmJobBlock -= Time.deltaTime) <= 0) {
 			switch (MainJob.Dequeue()) {
 			case JOB.FIND_MATCH:
-				// issue 5: ask the server's real-time port for a match and load Ingame
+				ConnectNet();
+				net.FindMatch(0);
+				bFinding = true;
+				csMainMenu.setInfoText(string.Format(csText.get(csText.Type.DLG_MATCH), my.Name));
+				csMainMenu.StandBy();
+				MainJob.Enqueue(JOB.CLEAR);		// gives up when no match came in time; OnMatched drops it
+				tmJobBlock = 60;
 				break;
 			case JOB.MULTIPLAYER_HANDSHAKE:
-				// issue 6: start the invited match with csRealTimeManager.Instance.ridMatchOpponent
+				// my RID into the room; once the opponent's came, the server matches the two (the inviter pays a star)
+				csRealTimeManager rtm = csRealTimeManager.Instance;
+				if (rtm == null)
+					break;
+				if (popup && popup.nDlgID == (int)DLG_TYPE.DLG_WAIT4RESPONSE)
+					Destroy(popup.gameObject);
+				rtm.SendGameData();
+				if (rtm.ridMatchOpponent == 0 || bFinding)
+					break;
+				UseTurn(JOB.CLEAR, 1, rtm.bInvitation);		// CLEAR gives up when no match came in time
+				tmJobBlock = 60;
+				ConnectNet();
+				net.FindMatch(rtm.ridMatchOpponent);
+				bFinding = true;
+				csMainMenu.setInfoText(csText.get(csText.Type.INFO_TEXT).Split('/')[5]);
 				break;
 			case JOB.CLEAR:
 				if (popup) Destroy(popup.gameObject);
 				popup = null;
 				ShowWait(false);
+				if (bFinding) {
+					bFinding = false;
+					net.Close();
+					ShortMsgQue.Enqueue(new csAlarmMessage(csText.get(csText.Type.DLG_MATCHFAIL), sndDeclined));
+				}
+				csMainMenu.setInfoText(null);
+				csMainMenu.LockEarth(-1);
 				break;
 			}
 		}
@@ -363,6 +391,9 @@ public class csGame : csGameHelper
 		if (!bLoginChosen && csMainMenu.theMain) csMainMenu.theMain.showSignIn(true);
 		if (csMainMenu.theMain) csMainMenu.theMain.setInvitation(nInvitations);
 		UpdateFrameRate();
+		if (nGameRID != 0 && !bRecoveryChecked)
+			RecoverGame();
+		bRecoveryChecked = true;
 	}
 
 	public void OnSelectLogin(LOGIN_TYPE type) {
@@ -406,6 +437,79 @@ public class csGame : csGameHelper
 		csBoard.player1 = csBoard.PLAYER_TYPE.LOCAL;
 		csBoard.player2 = csBoard.PLAYER_TYPE.LOCAL;
 		CallLevel((int)Game.Ingame, false);
+	}
+
+	/// <summary>Opens the real-time connection unless it is open; matches come to OnMatched.</summary>
+	public static void ConnectNet() {
+		if (net == null) {
+			net = new csNetwork();
+			net.cbOnMatched = theGame.OnMatched;
+		}
+		if (!net.IsConnected())
+			net.Connect(my.RID);
+	}
+
+	/// <summary>
+	/// The server paired me: a person's game starts with the board's READY handshake (both NONE), a
+	/// computer player's (RID 50..99) at once, played by the AI on this phone.
+	/// </summary>
+	public void OnMatched(int nRID) {
+		bFinding = false;
+		MainJob.Clear();
+		tmJobBlock = 0;
+		csBoard.p1 = ReadPlayer(null);
+		csBoard.p2 = ReadPlayer(null);
+		StartMatch(nRID, false);
+	}
+
+	player ReadPlayer(csTextFile src) {
+		player p = new player();
+		if (src == null)
+			p.Receive(net);
+		else {
+			p.RID = src.getIntArg(0);
+			p.RP = src.getIntArg(1);
+			p.LC = src.getIntArg(2);
+			p.Name = src.readNextLine();
+			p.LOC = src.readNextLine();
+		}
+		return p.RID == my.RID ? my : p;
+	}
+
+	void StartMatch(int nRID, bool bRecovery) {
+		player opp = csBoard.GetOpponent();
+		csBoard.PLAYER_TYPE me = csBoard.PLAYER_TYPE.LOCAL, other = csBoard.PLAYER_TYPE.AI;
+		if (opp.RID < 50 || opp.RID > 99) {
+			me = bRecovery ? csBoard.PLAYER_TYPE.LOCAL : csBoard.PLAYER_TYPE.NONE;
+			other = bRecovery ? csBoard.PLAYER_TYPE.REMOTE : csBoard.PLAYER_TYPE.NONE;
+		}
+		csBoard.player1 = csBoard.p1 == opp ? other : me;
+		csBoard.player2 = csBoard.p2 == opp ? other : me;
+		nGameRID = nRID;
+		setUserData();
+		netMsgs.Clear();
+		CallLevel((int)Game.Ingame, false);
+	}
+
+	/// <summary>A game left by a restart: read back from the server and continued on the board.</summary>
+	void RecoverGame() {
+		csMainMenu.setInfoText(csText.get(csText.Type.INFO_TEXT).Split('/')[3]);
+		RequestCurrentGame(src => {
+			csMainMenu.setInfoText(null);
+			if (src.getIntArg(0) != nGameRID || src.getIntArg(1) != 3 || !src.readScene(49)) {
+				nGameRID = 0;
+				setUserData();
+				CreateDialog(DLG_TYPE.DLG_SIMPLE_TEXT, csText.get(csText.Type.DLG_RECOVERY_FAIL));
+				return;
+			}
+			csBoard.recovery = new BoardBackup(src.readWholeSceneText(), src.getIntArg(2), src.getIntArg(3));
+			src.readScene(50);
+			csBoard.p1 = ReadPlayer(src);
+			src.readNextScene();
+			csBoard.p2 = ReadPlayer(src);
+			ConnectNet();
+			StartMatch(nGameRID, true);
+		});
 	}
 
 	/// <summary>
@@ -494,7 +598,6 @@ public class csGame : csGameHelper
 		my.Win = src.getIntArg(4);
 		my.Draw = src.getIntArg(5);
 		my.Lose = src.getIntArg(6);
-		my.Purchased = src.getIntArg(7);
 		nRank = src.getIntArg(8);
 		nLastRank = src.getIntArg(9);
 		myOrgName = my.Name = src.readNextLine();

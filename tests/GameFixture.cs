@@ -45,10 +45,8 @@ public abstract class GameTest
 				Run("click GuestSignIn", "wait 1");
 		}
 		csGame.popup = null;
-		if (host.Level != "MainMenu") {
-			Application.LoadLevel("MainMenu");
-			Run("wait 1");
-		}
+		Application.LoadLevel("MainMenu");		// a dialog left open by an earlier test goes with its level
+		Run("wait 1");
 	}
 
 	// Runs commands, failing on an error line, and returns what the last one printed.

@@ -27,13 +27,12 @@ namespace GooglePlayGames.BasicApi.Multiplayer
 	public class Participant
 	{
 		public string ParticipantId { get; internal set; }
-		public string DisplayName { get; internal set; }
 	}
 
 	public class Invitation
 	{
 		public string InvitationId { get; internal set; }
-		public Participant Inviter { get; internal set; }
+		internal Participant inviter;
 	}
 
 	public class RealTimeMultiplayerClient
@@ -45,14 +44,14 @@ namespace GooglePlayGames.BasicApi.Multiplayer
 		internal readonly List<byte[]> sent = new List<byte[]>();
 
 		public bool IsRoomConnected() => connected;
-		public Participant GetSelf() => new Participant { ParticipantId = "p0", DisplayName = Social.localUser.userName };
+		public Participant GetSelf() => new Participant { ParticipantId = "p0" };
 		public Participant GetParticipant(string participantId) =>
 			participantId == "p0" ? GetSelf() : other != null && other.ParticipantId == participantId ? other : null;
 
 		// The invitation screen: a room opens and waits for the invited player.
 		public void CreateWithInvitationScreen(uint minOpponents, uint maxOpponents, uint variant, RealTimeMultiplayerListener listener)
 		{
-			Open(listener, new Participant { ParticipantId = "p1", DisplayName = "" });
+			Open(listener, new Participant { ParticipantId = "p1" });
 			listener.OnRoomSetupProgress(20);
 		}
 
@@ -69,7 +68,7 @@ namespace GooglePlayGames.BasicApi.Multiplayer
 			Invitation inv = inbox.Find(i => i.InvitationId == invitationId);
 			if (inv == null) { listener.OnRoomConnected(false); return; }
 			inbox.Remove(inv);
-			Open(listener, inv.Inviter);
+			Open(listener, inv.inviter);
 			Connect();
 		}
 
@@ -122,11 +121,11 @@ namespace GooglePlayGames
 
 		// The host's side: the other phone.
 
-		// An invitation from name arrives; accepted: the user accepted it outside the game. Returns its id.
-		public static string ReceiveInvitation(string name, bool accepted)
+		// An invitation arrives; accepted: the user accepted it outside the game. Returns its id.
+		public static string ReceiveInvitation(bool accepted)
 		{
 			int n = ++Instance.nInvitations;
-			Invitation inv = new Invitation { InvitationId = "inv" + n, Inviter = new Participant { ParticipantId = "p" + (n + 1), DisplayName = name } };
+			Invitation inv = new Invitation { InvitationId = "inv" + n, inviter = new Participant { ParticipantId = "p" + (n + 1) } };
 			Instance.RealTime.inbox.Add(inv);
 			Instance.onInvitation?.Invoke(inv, accepted);
 			return inv.InvitationId;
