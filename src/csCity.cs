@@ -25,7 +25,7 @@ public class csCity : csMobileHelper {
 		};
 
 	public static IEnumerator OnEvent(csText.Type nEventType) {
-		// The city number is the event's offset from CITY_NAGOYA, so the text types must list
+		// The city number is the event's offset from CITY_SEOUL, so the text types must list
 		// cities in table order.
 		int nType = (int) nEventType - ((int) csText.Type.CITY_SEOUL);
 		

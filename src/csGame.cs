@@ -144,6 +144,7 @@ public class csGame : csGameHelper
 				if (bFinding) {
 					bFinding = false;
 					net.Close();
+					if (csRealTimeManager.Instance != null) csRealTimeManager.Instance.CleanUp();
 					ShortMsgQue.Enqueue(new csAlarmMessage(csText.get(csText.Type.DLG_MATCHFAIL), sndDeclined));
 				}
 				csMainMenu.setInfoText(null);

@@ -119,7 +119,7 @@ public class csMainMenu : csMobileHelper {
     public void UpdateMyInfo()
     {
         if(myInfo!=null)myInfo.UpdateMyInfo(csGame.my);
-        // The round text is chosen by offsetting from LADDER_ROUND_0 by the player's LC value.
+        // The round text is chosen by offsetting from DLG_LC by the player's LC value.
         mtRound.UpdateText(csText.get(csText.Type.DLG_LC + csGame.my.LC));
         // Exactly three champion slots are expected in both csGame.champions and Champions; an
         // empty slot hides its panel.
