@@ -130,6 +130,11 @@ public class csGame : csGameHelper
 				rtm.SendGameData();
 				if (rtm.ridMatchOpponent == 0 || bFinding)
 					break;
+				if (!rtm.bInvitation && nStar + my.Purchased < 1) {		// the inviter's star is still owed
+					OnShortageOfHeart();
+					rtm.CleanUp();
+					break;
+				}
 				UseTurn(JOB.CLEAR, 1, rtm.bInvitation);		// CLEAR gives up when no match came in time
 				tmJobBlock = 60;
 				ConnectNet();
@@ -336,6 +341,7 @@ public class csGame : csGameHelper
 		case DLG_TYPE.DLG_WAIT4RESPONSE:
 			if (dialog.nResult == 0) {
 				if (csRealTimeManager.Instance != null) csRealTimeManager.Instance.CleanUp();
+				GooglePlayGames.PlayGamesPlatform.Instance.RealTime.LeaveRoom();		// CleanUp leaves only a connected room
 				ShortMsgQue.Enqueue(new csAlarmMessage(csText.get(csText.Type.GP_MATCH_CANCELED), sndDeclined));
 			}
 			break;
