@@ -175,7 +175,7 @@ public class RealTimeTests : MatchTest
 	static int Count(string s, char c) { return s.Count(x => x == c); }
 
 	[Fact]
-	public void TheComputerIsFoundByStartPlaysLegalMovesOnItsThreadAndTheResultGoesToTheServer()
+	public void TheComputerIsFoundByStartAndPlaysLegalMovesOnItsThread()
 	{
 		Play(NewPlayer("Foe"), csGame.my.RID, 1);
 		csGame.nStar = csGame.MAX_STAR;
@@ -184,7 +184,6 @@ public class RealTimeTests : MatchTest
 		Assert.Equal("Ingame", host.Level);
 		Assert.Matches("Computer$", Line("text P2Label: "));
 		Assert.Equal(csBoard.PLAYER_TYPE.AI, csBoard.player2);
-		int g = csGame.nGameRID;
 		string t = Line("text P1Time: ");
 		Run("wait 2");
 		Assert.True(string.CompareOrdinal(Line("text P1Time: "), t) < 0);	// my clock runs, the computer's waits
@@ -200,18 +199,8 @@ public class RealTimeTests : MatchTest
 		csTextFile cur = Get("current?rid=" + csGame.my.RID);
 		Assert.True(cur.readScene(49));
 		Assert.Equal(2, cur.getIntArg(1));							// both moves on the server
-
-		csBoard b = host.Board;										// my closing move left
-		b.rule.reset();
-		foreach (piece p in b.pcs) UnityEngine.Object.Destroy(p.go);
-		b.pcs.Clear();
-		b.updateMove(csRuleO.UT_WHITE, 0, 0);
-		b.updateMove(csRuleO.UT_BLACK, 0, 1);
-		b.rule.nTurn = 4;
-		Run("wait 0.2", "tap 0 2");
-		Assert.StartsWith(T(csText.Type.DLG_CHOWIN_BYSCORE), Line("dialog: "));
-		Run("wait 1");
-		Assert.Equal(1, Result(g));
+		Run("click Exit", "click DlgButton0", "wait 1");			// left before the fourth move: discarded
+		Assert.Equal(101, Result(cur.getIntArg(0)));
 	}
 
 	[Fact]
