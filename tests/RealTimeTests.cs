@@ -89,7 +89,17 @@ public abstract class MatchTest : ServerTest, IDisposable
 		return Show().Split('\n').FirstOrDefault(l => l.StartsWith(start))?.Substring(start.Length);
 	}
 
-	protected int Result(int g) { return Get("result?gid=" + g).getIntArg(1); }
+	// The game's result on the server, once the game's report has reached it (its requests go in turn).
+	protected int Result(int g)
+	{
+		int r = Get("result?gid=" + g).getIntArg(1);
+		for (int i = 0; i < 50 && r == GameServer.Game.NONE; i++) {
+			Run("wait 0.1");
+			r = Get("result?gid=" + g).getIntArg(1);
+		}
+		Run("wait 0.3");											// and its reply has reached the game
+		return r;
+	}
 
 	// The next frame the peer got that matches, waiting for it while the game runs.
 	protected Peer.F Await(Func<Peer.F, bool> m)
