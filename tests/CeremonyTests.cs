@@ -31,7 +31,8 @@ public class CeremonyTests : RestartTest
 		Install(uuid);											// a phone that saw none of them
 		PlayerPrefs.SetInt("nStar", 0);
 		PlayerPrefs.SetString("NextStar", (DateTime.UtcNow.Ticks + TimeSpan.TicksPerHour).ToString());
-		Run("wait 1");
+		for (int i = 0; i < 25 && host.Level != "Ceremony"; i++)		// the login's reply opens it
+			Run("wait 0.2");
 		Assert.Equal("Ceremony", host.Level);
 		Assert.Equal(csGame.MAX_STAR, csGame.nStar);			// the stars are filled
 		string s = Show();
