@@ -60,9 +60,6 @@ namespace UnityEngine
 			return s;
 		}
 
-		// Sets the screen size in pixels (800 x 480 at start).
-		public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
-
 		// URLs given to Application.OpenURL, in order.
 		public static readonly List<string> OpenedURLs = new List<string>();
 

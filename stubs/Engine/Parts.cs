@@ -219,10 +219,9 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		public int particleCount { get; private set; }
+		public int particleCount { get; }
 		public void Play() { }
 		public void Stop() { }
-		public void Emit(int n) => particleCount += n;
 	}
 
 	public class AudioClip : Object
