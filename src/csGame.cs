@@ -598,10 +598,17 @@ public class csGame : csGameHelper
 		if (!src.readScene(1))
 			return;
 		int nVictory = my.Victory;
-		ReadPlayer(src, my);
+		my.RID = src.getIntArg(0);
+		my.RP = src.getIntArg(1);
+		my.LC = src.getIntArg(2);
+		my.Victory = src.getIntArg(3);
+		my.Win = src.getIntArg(4);
+		my.Draw = src.getIntArg(5);
+		my.Lose = src.getIntArg(6);
 		nRank = src.getIntArg(8);
 		nLastRank = src.getIntArg(9);
-		myOrgName = my.Name;
+		myOrgName = my.Name = src.readNextLine();
+		my.LOC = src.readNextLine();
 		my.UUID = src.readNextLine();
 		if (src.readScene(6)) {
 			strHouseURL = src.readNextLine();
@@ -609,8 +616,18 @@ public class csGame : csGameHelper
 			src.readScene(1);
 			for (int i = 0; i < champions.Length; i++) {
 				champions[i] = null;
-				if (src.readNextScene() && src.getIntArg(0) != 0)
-					ReadPlayer(src, champions[i] = new player());
+				if (src.readNextScene() && src.getIntArg(0) != 0) {
+					champions[i] = new player();
+					champions[i].RID = src.getIntArg(0);
+					champions[i].RP = src.getIntArg(1);
+					champions[i].LC = src.getIntArg(2);
+					champions[i].Victory = src.getIntArg(3);
+					champions[i].Win = src.getIntArg(4);
+					champions[i].Draw = src.getIntArg(5);
+					champions[i].Lose = src.getIntArg(6);
+					champions[i].Name = src.readNextLine();
+					champions[i].LOC = src.readNextLine();
+				}
 			}
 		}
 		if (my.Victory > nVictory)
@@ -621,19 +638,6 @@ public class csGame : csGameHelper
 			Application.LoadLevel((int)Game.Ceremony);
 		else if (csMainMenu.theMain)
 			csMainMenu.theMain.UpdateMyInfo();
-	}
-
-	/// <summary>A player scene's first arguments (RID RP LC VICTORY WIN DRAW LOSE), then its Name and LOC lines.</summary>
-	static void ReadPlayer(csTextFile src, player p) {
-		p.RID = src.getIntArg(0);
-		p.RP = src.getIntArg(1);
-		p.LC = src.getIntArg(2);
-		p.Victory = src.getIntArg(3);
-		p.Win = src.getIntArg(4);
-		p.Draw = src.getIntArg(5);
-		p.Lose = src.getIntArg(6);
-		p.Name = src.readNextLine();
-		p.LOC = src.readNextLine();
 	}
 
 	public void RequestRanking(int nFrom, int nCount, OnParseASP cb) {
