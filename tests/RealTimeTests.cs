@@ -200,7 +200,7 @@ public class RealTimeTests : MatchTest
 		Assert.Equal("05:00", Line("text P2Time: "));
 		Run("tap 2 3");
 		string before = string.Concat(Enumerable.Range(0, 8).Select(Row));
-		for (int i = 0; i < 40 && host.Board.rule.nTurn < 2; i++) Run("wait 0.1");
+		for (int i = 0; i < 150 && host.Board.rule.nTurn < 2; i++) Run("wait 0.1");	// its thread sleeps up to 3 s, then searches
 		string after = string.Concat(Enumerable.Range(0, 8).Select(Row));
 		int flips = Count(before, 'W') - Count(after, 'W');
 		Assert.True(flips > 0 && Count(after, 'B') == Count(before, 'B') + flips + 1);	// a legal black move
