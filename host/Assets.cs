@@ -135,7 +135,7 @@ namespace Host
 			return go;
 		}
 
-		// The chat log panel: its top strip with the minimise button stays on screen when lowered.
+		// The chat log panel: its top strip with the minimise button stays on screen when lowered, below the board.
 		static GameObject MsgLog()
 		{
 			GameObject go = Asset("pfMCDialog_MsgLog", UI);
@@ -143,17 +143,17 @@ namespace Host
 			t.localScale = new Vector3(0.5f, 0.5f, 0.5f);
 			csMsgLogDialog d = go.AddComponent<csMsgLogDialog>();
 			d.skin = new GUISkin();
-			d.msTitle = MsText("Title", t, 0, 3.6f);
+			d.msTitle = MsText("Title", t, 0, 3.2f);
 			d.msFrom = MsText("From", t, -2, 2.6f);
 			d.msMsg = MsText("Message", t, 0, 1.6f);
 			d.tIcon = Part("Icon", t, -3, 2.6f, 0.6f, 0.6f);
 			d.inputBox = Part("InputBox", t, 0, -2, 6, 0.8f);
-			GameObject flash = Obj("Incoming", t, 3, 4);
+			GameObject flash = Obj("Incoming", t, 3, 3.2f);
 			Rend(flash, 0.4f, 0.4f, 0.02f);
 			d.incomming = new[] { flash.AddComponent<csSimpleColorLerp>() };
 			GameObject moving = Obj("MinMotion", t, 0, 0);
 			d.buttonMotion = moving.AddComponent<csSimpleMotion>();
-			Button<csButton>("MsgMin", moving.transform, 5, 4.2f, d, 0, 2, 0.6f, -0.5f);
+			Button<csButton>("MsgMin", moving.transform, 5, 3.2f, d, 0, 2, 0.6f, -0.5f);
 			Button<csButton>("MsgBack", t, -2.5f, -3.2f, d, 1, 1.6f, 0.6f, -0.5f);
 			Button<csButton>("MsgSend", t, 0, -3.2f, d, 3, 1.6f, 0.6f, -0.5f);
 			Button<csButton>("MsgForward", t, 2.5f, -3.2f, d, 2, 1.6f, 0.6f, -0.5f);

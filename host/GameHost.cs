@@ -200,12 +200,17 @@ namespace Host
 			csBoard b = Board;
 			if (b == null || b.rule == null)
 				return "error tap: no board on screen";
+			return TouchAt(CellOnScreen(b, row, col), "ok tap " + row + " " + col);
+		}
+
+		public static Vector2 CellOnScreen(csBoard b, int row, int col)
+		{
 			BoxCollider box = b.GetComponent<BoxCollider>();
 			Vector3 min = box.center - box.size / 2;
 			Vector3 local = new Vector3(min.x + box.size.x * row / b.rule.MAXROW, box.center.y + box.size.y / 2,
 				min.z + box.size.z * col / b.rule.MAXCOL);
 			Vector3 s = b.viewCamera.camera.WorldToScreenPoint(b.transform.TransformPoint(local));
-			return TouchAt(new Vector2(s.x, s.y), "ok tap " + row + " " + col);
+			return new Vector2(s.x, s.y);
 		}
 
 		static void Line(StringBuilder o, string key, string value)

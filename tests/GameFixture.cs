@@ -62,6 +62,17 @@ public abstract class GameTest
 
 	protected string Show() { return host.Show(); }
 
+	// The screen once it shows text, the game running up to 5 s for it (a server's reply comes in its own time).
+	protected string Until(string text)
+	{
+		string s = Show();
+		for (int i = 0; i < 50 && !s.Contains(text); i++) {
+			Run("wait 0.1");
+			s = Show();
+		}
+		return s;
+	}
+
 	// The board's cells as the show command prints them, row by row.
 	protected string Row(int r)
 	{

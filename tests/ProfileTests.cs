@@ -64,7 +64,7 @@ public class ProfileTests : ServerTest, IDisposable
 			int rp = me.getIntArg(1), win = me.getIntArg(4), lose = me.getIntArg(6), rank = me.getIntArg(8), last = me.getIntArg(9);
 			Restart();
 			Assert.Equal("MainMenu", host.Level);
-			string s = Show();
+			string s = Until("text txtRank: " + rank + "\n");
 			Assert.Contains("text txtRank: " + rank + "\n", s);
 			Assert.Contains("text txtRankDiff: " + (d > 0 ? "▼" + (rank - last) : "▲" + (last - rank)) + "\n", s);
 			Assert.Contains("text txtRating: " + rp + "\n", s);

@@ -101,6 +101,19 @@ public abstract class MatchTest : ServerTest, IDisposable
 		return r;
 	}
 
+	// The game on the server that rid plays, once it holds this many moves (its requests go in turn).
+	protected csTextFile Current(int rid, int moves)
+	{
+		csTextFile cur = Get("current?rid=" + rid);
+		for (int i = 0; i < 50 && !(cur.readScene(49) && cur.getIntArg(1) == moves); i++) {
+			Run("wait 0.1");
+			cur = Get("current?rid=" + rid);
+		}
+		Assert.True(cur.readScene(49));
+		Assert.Equal(moves, cur.getIntArg(1));
+		return cur;
+	}
+
 	// The next frame the peer got that matches, waiting for it while the game runs.
 	protected Peer.F Await(Func<Peer.F, bool> m)
 	{
@@ -206,11 +219,44 @@ public class RealTimeTests : MatchTest
 		Assert.True(flips > 0 && Count(after, 'B') == Count(before, 'B') + flips + 1);	// a legal black move
 		Assert.Equal(1, Enumerable.Range(0, 64).Count(i => before[i] == '.' && after[i] == 'B'));
 		Assert.True(host.Board.p2Clock.Get() < 6240);				// its clock ran while it thought
-		csTextFile cur = Get("current?rid=" + csGame.my.RID);
-		Assert.True(cur.readScene(49));
-		Assert.Equal(2, cur.getIntArg(1));							// both moves on the server
+		csTextFile cur = Current(csGame.my.RID, 2);					// both moves on the server
 		Run("click Exit", "click DlgButton0", "wait 1");			// left before the fourth move: discarded
 		Assert.Equal(101, Result(cur.getIntArg(0)));
+	}
+
+	// Issue 9: the lowered chat log lies over no cell, on my view nor on the turned one of player 2's phone.
+	[Fact]
+	public void EveryCellIsTouchedClearOfTheLoweredChatLogAndTheCornerIsPlayed()
+	{
+		Play(NewPlayer("Foe"), csGame.my.RID, 1);
+		csGame.nStar = csGame.MAX_STAR;
+		csOption.bDoubleClick = false;
+		Run("click Start", "wait 2");
+		csBoard b = host.Board;
+		RaycastHit hit;
+		foreach (float turn in new[] { 180f, 0f }) {
+			b.transform.rotation = Quaternion.Euler(0, turn, 0);		// as CheckView turns it
+			for (int i = 0; i < 64; i++)
+				Assert.False(Physics.Raycast(Camera.main.ScreenPointToRay(Host.GameHost.CellOnScreen(b, i / 8, i % 8)), out hit, Mathf.Infinity, 1 << 8),
+					turn + " " + i / 8 + " " + i % 8);
+		}
+		b.rule.reset();
+		foreach (piece p in b.pcs) UnityEngine.Object.Destroy(p.go);
+		b.pcs.Clear();
+		b.updateMove(csRuleO.UT_WHITE, 5, 2);
+		b.updateMove(csRuleO.UT_BLACK, 6, 1);
+		b.updateMove(csRuleO.UT_BLACK, 3, 3);						// black keeps a move: the game goes on
+		b.updateMove(csRuleO.UT_WHITE, 3, 4);
+		b.rule.nTurn = 0;
+		Run("wait 0.2", "tap 7 0");
+		Assert.Equal("W.......", Row(7));
+		Assert.Equal(".W......", Row(6));
+		Run("click MsgMin", "wait 2");								// opened, then lowered again: its strip stays
+		Assert.True(csMsgLogDialog.bMaximized);
+		Run("click MsgMin", "wait 2");
+		Assert.False(csMsgLogDialog.bMaximized);
+		Assert.InRange(Camera.main.WorldToScreenPoint(host.Find("MsgMin").transform.position).y, 0f, 480f);
+		Run("click Exit", "click DlgButton0", "wait 1");
 	}
 
 	[Fact]
@@ -286,8 +332,8 @@ public class RealTimeTests : MatchTest
 		PeerMove(2, 0);
 		Assert.Contains("turn: 10", Show());
 		peer.Clear();
-		Run("wait 10");
-		int lt = Talked(M.LEFTTIME, csGame.my.RID).I[2];			// my left time every 10 s
+		Run("wait 7");
+		int lt = Talked(M.LEFTTIME, csGame.my.RID).I[2];			// my left time every 10 s, since the pass
 		Assert.InRange(lt - host.Board.p1Clock.Get(), 0, 16);
 		peer.Talk(M.LEFTTIME, peer.Rid, 3000);						// 187.5 s: 97.5 s and three periods
 		Run("wait 0.2");
@@ -401,9 +447,6 @@ public class RealTimeTests : MatchTest
 		PeerMove(3, 5);
 		Assert.Contains("turn: 4", Show());
 		Move(2, 5);
-		Run("wait 0.5");
-		cur = Get("current?rid=" + peer.Rid);
-		Assert.True(cur.readScene(49));
-		Assert.Equal(5, cur.getIntArg(1));
+		Current(peer.Rid, 5);
 	}
 }

@@ -6,11 +6,12 @@ using Xunit;
 public class RecordListTests : ServerTest, IDisposable
 {
 	const string WARN = "sound: pfSpotSound(Clone): Play warn";
-	readonly int myRid = csGame.my.RID;
+	readonly int myRid;
 
 	public RecordListTests(GameFixture fx) : base(fx)
 	{
 		csGame.nUsedTurn = 0;		// my own records replay free
+		myRid = csGame.my.RID;		// once signed in
 	}
 
 	public void Dispose()
@@ -94,9 +95,9 @@ public class RecordListTests : ServerTest, IDisposable
 		PlayerPrefs.SetString("ServerURL", Url + "/missing");		// every page answers 404
 		string fail = "alarm: " + csText.get(csText.Type.DLG_NETWORKFAIL);
 		Run("click Ranking", "wait 1");
-		Assert.Contains(fail, Show());
+		Assert.Contains(fail, Until(fail));
 		Run("wait 3", "click toMainMenu", "wait 1", "click RecordList", "wait 1");
-		string s = Show();
+		string s = Until(fail);
 		Assert.Contains(fail, s);
 		Assert.Equal(0, Rows(s));
 		Run("wait 3", "click toMainMenu", "wait 1");
@@ -104,9 +105,9 @@ public class RecordListTests : ServerTest, IDisposable
 
 		PlayerPrefs.SetString("ServerURL", Url);					// the next visit asks again
 		Run("click Ranking", "wait 1");
-		Assert.Contains("text Rank: 1\n", Show());
+		Assert.Contains("text Rank: 1\n", Until("text Rank: 1\n"));
 		Run("click toMainMenu", "wait 1", "click RecordList", "wait 1");
-		Assert.Contains(Title(0, 1), Show());
+		Assert.Contains(Title(0, 1), Until(Title(0, 1)));
 		Assert.DoesNotContain("alarm:", Show());
 	}
 }
