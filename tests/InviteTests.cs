@@ -74,11 +74,13 @@ public class InviteTests : ServerTest, IDisposable
 	// The other's RID comes into the room: the server pairs us and the board starts, both ready.
 	int Match(Phone other, int opp)
 	{
-		Run("peer " + opp, "wait 1");
+		Run("peer " + opp);
+		for (int i = 0; i < 50 && host.Level != "Ingame"; i++) Run("wait 0.1");
 		Assert.Equal("Ingame", host.Level);
 		Assert.True(host.Board.bPrivateGame);
 		other.Ready();
-		Run("wait 1");
+		Run("wait 0.5");
+		for (int i = 0; i < 50 && Show().Contains("dialog:"); i++) Run("wait 0.1");
 		Assert.DoesNotContain("dialog:", Show());
 		return csGame.nGameRID;
 	}
@@ -109,8 +111,7 @@ public class InviteTests : ServerTest, IDisposable
 			Assert.Equal(new[] { csGame.my.RID, opp }.OrderBy(r => r), new[] { csBoard.p1.RID, csBoard.p2.RID }.OrderBy(r => r));
 			host.Board.rule.nTurn = 4;								// past the opening, where a give-up counts
 			Run("click Exit", "click DlgButton0", "click DlgButton0", "wait 1");
-			csTextFile r = Get("result?gid=" + gid);
-			Assert.Equal(GameServer.Game.DISCARD, r.getIntArg(1));	// discarded, not counted
+			Assert.Equal(GameServer.Game.DISCARD, Result(gid));		// discarded, not counted
 		}
 		Assert.Equal("MainMenu", host.Level);
 		Assert.Contains("room: none", Room());

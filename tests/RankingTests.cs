@@ -42,6 +42,18 @@ public abstract class ServerTest : GameTest
 		return g;
 	}
 
+	// The game's result on the server, once the game's report has reached it (its requests go in turn).
+	protected int Result(int g)
+	{
+		int r = Get("result?gid=" + g).getIntArg(1);
+		for (int i = 0; i < 50 && r == GameServer.Game.NONE; i++) {
+			Run("wait 0.1");
+			r = Get("result?gid=" + g).getIntArg(1);
+		}
+		Run("wait 0.3");											// and its reply has reached the game
+		return r;
+	}
+
 	// Taps twice the row object (name) whose script matches, where it shows.
 	protected void DoubleTap<T>(string name, Func<T, bool> match) where T : Component
 	{

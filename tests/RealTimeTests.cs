@@ -89,18 +89,6 @@ public abstract class MatchTest : ServerTest, IDisposable
 		return Show().Split('\n').FirstOrDefault(l => l.StartsWith(start))?.Substring(start.Length);
 	}
 
-	// The game's result on the server, once the game's report has reached it (its requests go in turn).
-	protected int Result(int g)
-	{
-		int r = Get("result?gid=" + g).getIntArg(1);
-		for (int i = 0; i < 50 && r == GameServer.Game.NONE; i++) {
-			Run("wait 0.1");
-			r = Get("result?gid=" + g).getIntArg(1);
-		}
-		Run("wait 0.3");											// and its reply has reached the game
-		return r;
-	}
-
 	// The game on the server that rid plays, once it holds this many moves (its requests go in turn).
 	protected csTextFile Current(int rid, int moves)
 	{
