@@ -185,13 +185,19 @@ public class RealTimeTests : MatchTest
 
 	static int Count(string s, char c) { return s.Count(x => x == c); }
 
-	[Fact]
-	public void TheComputerIsFoundByStartAndPlaysLegalMovesOnItsThread()
+	// Start on the menu, after a loss (no finals win opens the ceremony): the computer, one tap a move.
+	void StartComputerGame()
 	{
 		Play(NewPlayer("Foe"), csGame.my.RID, 1);
 		csGame.nStar = csGame.MAX_STAR;
 		csOption.bDoubleClick = false;
 		Run("click Start", "wait 2");
+	}
+
+	[Fact]
+	public void TheComputerIsFoundByStartAndPlaysLegalMovesOnItsThread()
+	{
+		StartComputerGame();
 		Assert.Equal("Ingame", host.Level);
 		Assert.Matches("Computer$", Line("text P2Label: "));
 		Assert.Equal(csBoard.PLAYER_TYPE.AI, csBoard.player2);
@@ -216,10 +222,7 @@ public class RealTimeTests : MatchTest
 	[Fact]
 	public void EveryCellIsTouchedClearOfTheLoweredChatLogAndTheCornerIsPlayed()
 	{
-		Play(NewPlayer("Foe"), csGame.my.RID, 1);
-		csGame.nStar = csGame.MAX_STAR;
-		csOption.bDoubleClick = false;
-		Run("click Start", "wait 2");
+		StartComputerGame();
 		csBoard b = host.Board;
 		RaycastHit hit;
 		foreach (float turn in new[] { 180f, 0f }) {
