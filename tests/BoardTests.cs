@@ -14,20 +14,6 @@ public class BoardTests : GameTest
 		Run("click OfflineMultiplay", "wait 4");
 	}
 
-	// An empty board with these pieces, placed as the board places a move, at turn nTurn.
-	csBoard Setup(int nTurn, params int[] pieces)
-	{
-		csBoard b = host.Board;
-		b.rule.reset();
-		foreach (piece p in b.pcs) Object.Destroy(p.go);
-		b.pcs.Clear();
-		for (int i = 0; i < pieces.Length; i += 3)
-			b.updateMove(pieces[i], pieces[i + 1], pieces[i + 2]);
-		b.rule.nTurn = nTurn;
-		Run("wait 0.2");
-		return b;
-	}
-
 	[Fact]
 	public void OfflineGameTakesMovesByTouchAndFlips()
 	{

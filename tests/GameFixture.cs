@@ -62,15 +62,29 @@ public abstract class GameTest
 
 	protected string Show() { return host.Show(); }
 
-	// The screen once it shows text, the game running up to 5 s for it (a server's reply comes in its own time).
-	protected string Until(string text)
+	// The screen once it shows text, the game running up to seconds for it (a server's reply comes in its own time).
+	protected string Until(string text, float seconds = 5)
 	{
 		string s = Show();
-		for (int i = 0; i < 50 && !s.Contains(text); i++) {
+		for (int i = 0; i < seconds * 10 && !s.Contains(text); i++) {
 			Run("wait 0.1");
 			s = Show();
 		}
 		return s;
+	}
+
+	// An empty board with these pieces, placed as the board places a move, at turn nTurn.
+	protected csBoard Setup(int nTurn, params int[] pieces)
+	{
+		csBoard b = host.Board;
+		b.rule.reset();
+		foreach (piece p in b.pcs) UnityEngine.Object.Destroy(p.go);
+		b.pcs.Clear();
+		for (int i = 0; i < pieces.Length; i += 3)
+			b.updateMove(pieces[i], pieces[i + 1], pieces[i + 2]);
+		b.rule.nTurn = nTurn;
+		Run("wait 0.2");
+		return b;
 	}
 
 	// The board's cells as the show command prints them, row by row.

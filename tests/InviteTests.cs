@@ -65,10 +65,8 @@ public class InviteTests : ServerTest, IDisposable
 	// Whether the alarm shows within a few seconds (alarms queued before it show first).
 	bool Alarm(csText.Type t)
 	{
-		for (int i = 0; i < 80; i++, Run("wait 0.1"))
-			if (Show().Contains("alarm: " + Esc(t) + "\n"))
-				return true;
-		return false;
+		string alarm = "alarm: " + Esc(t) + "\n";
+		return Until(alarm, 8).Contains(alarm);
 	}
 
 	// The other's RID comes into the room: the server pairs us and the board starts, both ready.
@@ -79,7 +77,6 @@ public class InviteTests : ServerTest, IDisposable
 		Assert.Equal("Ingame", host.Level);
 		Assert.True(host.Board.bPrivateGame);
 		other.Ready();
-		Run("wait 0.5");
 		for (int i = 0; i < 50 && Show().Contains("dialog:"); i++) Run("wait 0.1");
 		Assert.DoesNotContain("dialog:", Show());
 		return csGame.nGameRID;

@@ -94,14 +94,8 @@ public class ProfileTests : ServerTest, IDisposable
 		Assert.Matches("text P2Label: .* Computer\n", Show());
 
 		// The last position, placed as the board places moves, with my (white) closing move left.
-		csBoard b = host.Board;
-		b.rule.reset();
-		foreach (piece p in b.pcs) UnityEngine.Object.Destroy(p.go);
-		b.pcs.Clear();
-		b.updateMove(csRuleO.UT_WHITE, 0, 0);
-		b.updateMove(csRuleO.UT_BLACK, 0, 1);
-		b.rule.nTurn = 4;
-		Run("wait 0.2", "tap 0 2", "wait 1");
+		Setup(4, csRuleO.UT_WHITE, 0, 0, csRuleO.UT_BLACK, 0, 1);
+		Run("tap 0 2", "wait 1");
 		me = Me();
 		Assert.True(me.getIntArg(1) > rp);
 		Assert.Equal(win + 1, me.getIntArg(4));

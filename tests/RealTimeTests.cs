@@ -231,15 +231,9 @@ public class RealTimeTests : MatchTest
 				Assert.False(Physics.Raycast(Camera.main.ScreenPointToRay(Host.GameHost.CellOnScreen(b, i / 8, i % 8)), out hit, Mathf.Infinity, 1 << 8),
 					turn + " " + i / 8 + " " + i % 8);
 		}
-		b.rule.reset();
-		foreach (piece p in b.pcs) UnityEngine.Object.Destroy(p.go);
-		b.pcs.Clear();
-		b.updateMove(csRuleO.UT_WHITE, 5, 2);
-		b.updateMove(csRuleO.UT_BLACK, 6, 1);
-		b.updateMove(csRuleO.UT_BLACK, 3, 3);						// black keeps a move: the game goes on
-		b.updateMove(csRuleO.UT_WHITE, 3, 4);
-		b.rule.nTurn = 0;
-		Run("wait 0.2", "tap 7 0");
+		Setup(0, csRuleO.UT_WHITE, 5, 2, csRuleO.UT_BLACK, 6, 1,
+			csRuleO.UT_BLACK, 3, 3, csRuleO.UT_WHITE, 3, 4);			// black keeps a move: the game goes on
+		Run("tap 7 0");
 		Assert.Equal("W.......", Row(7));
 		Assert.Equal(".W......", Row(6));
 		Run("click MsgMin", "wait 2");								// opened, then lowered again: its strip stays
