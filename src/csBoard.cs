@@ -214,7 +214,6 @@ public class csBoard : csMobileHelper {
 		tAIMove = Time.time + 3.0F;
 
 		resetBoard();
-		placePieces();
 
 		p1Clock.RID = p1.RID;
 		p2Clock.RID = p2.RID;
@@ -636,7 +635,7 @@ public class csBoard : csMobileHelper {
 			rule.clone(ai);
 			ai.doAI(GetPlayerSide() ? UT_WHITECHO : 0, v => {
 				if (tAIMove > 0f)
-					Thread.Sleep((int)tAIMove * 1000);
+					Thread.Sleep((int)(tAIMove * 1000));
 				csGame.theGame.RunOnUIThread(() => {
 					if (v.x >= 0)
 						ReportMove(GetPlayerSide() ? 1 : 0, (int)v.x, (int)v.y);

@@ -56,7 +56,7 @@ public class csCamera : csMobileHelper {
             pos.z = - pos.z;
             // Mirrors the side view to the far end of the board when the focus is not on the
             // bottom player.
-            rot.x = 180 - pos.x;
+            rot.x = 180 - rot.x;
         }
 
         transform.localPosition = Vector3.Lerp(TopPosition, pos, per);

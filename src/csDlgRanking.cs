@@ -71,7 +71,6 @@ public class csDlgRanking : csDialog {
 		// rankUpdated is set from the request callback, and the list is built here in Update.
 		if (rankUpdated && rankASP != null) {
 			rankUpdated = false;
-			tNextRefresh = Time.realtimeSinceStartup + 300.0f;
 
 			nCount = 0;
 			while (AddRank(nCount++));
@@ -96,6 +95,8 @@ public class csDlgRanking : csDialog {
     }
 
 	public void OnAddRank(csTextFile src) {
+		if (src != rankASP)
+			tNextRefresh = Time.realtimeSinceStartup + 300.0f;
 		nCount = 0;
 		rankUpdated = true;
 		rankASP = src;

@@ -92,7 +92,7 @@ public class csDlgRecordList : csDialog {
 
     private void UpdateTitle() {
         sf3Title.UpdateText(string.Format(
-            "{0:S}\nPage {1:D}",
+            "{0:S}\nPage {1:D}/{2:D}",
             csText.get(csText.Type.RL_TITLE).Split('/')[(int)Type],
             nPage, nTotalPage
         )); 
@@ -336,11 +336,11 @@ public class csDlgRecordList : csDialog {
     private void OnNewID() {
         // Trim's result is discarded, so strChat keeps any spaces it has.
         strChat.Trim();
-        // An empty entry lists player 0; a non-numeric entry makes Int32.Parse throw.
+        // An empty entry, or one that is no number an int holds, lists player 0.
         if (strChat == null || strChat.Length == 0)
             NID = 0;
         else
-            NID = System.Int32.Parse(strChat);
+            NID = System.Int32.TryParse(strChat, out int id) ? id : 0;
         NPlayer = new player();
         csGame.theGame.RequestRecordList(0, 0, NID, 0, OnAddRecord);
         csGame.theGame.ShowWait(true);

@@ -72,7 +72,7 @@ public class csLocale
 
 	/// <summary>
 	/// Gives an English country name for a two-letter code, taking the bracketed part of the first
-	/// culture whose name holds "-CODE", e.g. "Korean (Korea)" gives "Korea".
+	/// culture whose name ends in "-CODE", e.g. "Korean (Korea)" gives "Korea".
 	/// </summary>
 	public static string Convert2ISOToLong(string name){
 		name = name.ToUpper();
@@ -80,7 +80,7 @@ public class csLocale
 
 		foreach (CultureInfo ci in CultureInfo.GetCultures(CultureTypes.SpecificCultures))
 	    {
-	        if (ci.ToString().ToUpper().Contains("-" + name))
+	        if (ci.ToString().ToUpper().EndsWith("-" + name))
 	        {
 	        	string strName = ci.EnglishName;
 				if(strName.Contains("(")){
@@ -117,7 +117,7 @@ public class csLocale
             }
         }	
 
-		return region != null ? region.ThreeLetterWindowsRegionName : name;
+		return region != null ? region.EnglishName : name;
 	} 
 
 }

@@ -101,6 +101,8 @@ public class csMsText : MonoBehaviour {
 			sft.Text = strNew;
 			sft.Update();
 		}
+		else if(tmDebug != null)
+			tmDebug.text = strNew;
 	}
 	
 	Vector2 GetNormalArea(Renderer ren){

@@ -188,8 +188,8 @@ public class csMsgLogDialog : csMobileHelper
     }
 
     /// <summary>
-    /// Returns the longest prefix of raw whose UTF-8 form fits in nBytes; for example, "héllo" with
-    /// a limit of 3 gives "hé", which takes 3 bytes.
+    /// Returns the longest prefix of raw whose UTF-8 form fits in nBytes, cutting no emoji in two;
+    /// for example, "héllo" with a limit of 3 gives "hé", which takes 3 bytes.
     /// </summary>
     private string makeShort(string raw, int nBytes)
     {
@@ -198,7 +198,7 @@ public class csMsgLogDialog : csMobileHelper
         for (int i = chars.Length; i > 0; --i)
         {
             byte[] a = Encoding.UTF8.GetBytes(chars, 0, i);
-            if (a.Length <= nBytes)
+            if (a.Length <= nBytes && !char.IsHighSurrogate(chars[i - 1]))
             {
                 return new string(chars, 0, i);
             }

@@ -315,7 +315,7 @@ public class csOption : csMobileHelper
 		char[] chArray = raw.ToCharArray();
 		
 		for(int i = chArray.Length; i > 0; i--) {
-			if (System.Text.Encoding.UTF8.GetBytes(chArray, 0, i).Length <= nBytes) {
+			if (System.Text.Encoding.UTF8.GetBytes(chArray, 0, i).Length <= nBytes && !char.IsHighSurrogate(chArray[i - 1])) {
 				return new string(chArray, 0, i);
 			}
 		}

@@ -42,6 +42,7 @@ public class csPlayerBoard : csMobileHelper
 			txtRankDiff.SetColor(Color.red);
 			txtRankDiff.UpdateText("▲" + -ngRankDiff, 0);
 		}
+		if (ngRankDiff == 0) txtRankDiff.UpdateText(string.Empty, 0);
 		
 		txtRating.UpdateText(p.RP.ToString(), 0);
 		// Draws are left out of the ratio, and with no decided games the text stays unchanged;

@@ -86,7 +86,8 @@ public class csRealTimeManager : RealTimeMultiplayerListener {
     }
 
     public void OnLeftRoom() {
-        sInstance = null;
+        if (sInstance == this)
+            sInstance = null;
     }
 
     public void OnPeersConnected(string[] peers) {

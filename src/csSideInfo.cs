@@ -128,9 +128,9 @@ public class csSideInfo : csMobileHelper
 
 	public static string ShortName(string org, int nMax)
 	{
-		// Names shorter than nMax come back unchanged; longer ones are cut to the first word, then
-		// to nMax characters.
-		if (org == null || org.Length < nMax)
+		// Names of up to nMax characters come back unchanged; longer ones are cut to the first word,
+		// then to nMax characters.
+		if (org == null || org.Length <= nMax)
 			return org;
 		org = org.Trim().Split(' ')[0];		// technical issue - if too long name shows, then it causes duplication of text in csMsText.
 		return org.Substring(0, Mathf.Min(org.Length, nMax));

@@ -30,7 +30,7 @@ public class csSimpleColorLerp : MonoBehaviour
 		}
 
 		// Fades in faster (rate 8) than it fades out (rate 3).
-		curColor = Color.Lerp(curColor, bOn ? onColor : offColor, Time.deltaTime * (on ? 8 : 3));
+		curColor = Color.Lerp(curColor, bOn ? onColor : offColor, Time.deltaTime * (bOn ? 8 : 3));
 
 		if (renderer)
 			renderer.material.SetColor(strProperty, curColor);

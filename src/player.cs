@@ -65,8 +65,8 @@ public class player
 			return _image;
 		}
 		set {
-			// Keyed by imgURL, so it must be set first; a null URL makes Dictionary.Add throw.
-			if(!csGame.imgCache.ContainsKey(imgURL))
+			// Keyed by imgURL, so it must be set first; without a URL nothing is cached.
+			if(imgURL != null && !csGame.imgCache.ContainsKey(imgURL))
 				csGame.imgCache.Add(imgURL, value);
 			_image = value;
 		}

@@ -144,6 +144,8 @@ public class InviteTests : ServerTest, IDisposable
 		Assert.Contains("room: connected", Room());
 		Assert.Equal(sent + 1, SentMine());
 		Assert.Null(csGame.mAcceptedInvitation);
+		Run("invited accepted", "wait 0.5");						// another, while that room is still connected
+		Assert.Equal(sent + 2, SentMine());
 	}
 
 	[Fact]

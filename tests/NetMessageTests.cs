@@ -82,4 +82,15 @@ public class NetMessageTests : MatchTest
 		Assert.Equal("..BW....", Row(2));
 		Move(4, 5);													// and play goes on
 	}
+
+	[Fact]
+	public void WhenTheOtherSideHasNoMoveOnlyItsPassIsCounted()
+	{
+		Match();
+		Play("23 22 21 11 32 20 00 24 10 42 30");					// black, the other side, has no move now
+		peer.Talk(M.SKIP_TURN);
+		Run("wait 0.2");
+		Assert.Contains("turn: 12", Show());
+		Move(2, 5);
+	}
 }

@@ -27,7 +27,7 @@ public class RecordListTests : ServerTest, IDisposable
 
 	string Title(int type, int page)
 	{
-		return "text Title: " + csText.get(csText.Type.RL_TITLE).Split('/')[type] + "\\nPage " + page + "\n";
+		return "text Title: " + csText.get(csText.Type.RL_TITLE).Split('/')[type] + "\\nPage " + page + "/";
 	}
 
 	// The ID box that OnGUI draws over the title area while my RID is 100 or below.
@@ -86,6 +86,8 @@ public class RecordListTests : ServerTest, IDisposable
 		s = Show();
 		Assert.Contains(Title(0, 1), s);
 		Assert.Equal(0, Rows(s));
+		Run(TouchIdBox(), "type " + cho, "wait 1", TouchIdBox(), "type " + cho + "0000000000", "wait 1");	// so does one past an int
+		Assert.Equal(0, Rows(Show()));
 	}
 
 	[Fact]
