@@ -77,7 +77,7 @@ public class csSideInfo : csMobileHelper
 		if (strInfo != null)
 			strInfo.UpdateText(Application.loadedLevel == (int)csGame.Game.Ingame ? 
 				ShortName(p.Name, 16) : p.Name, 0.0f);
-		if (strNation != null)
+		if (strNation != null && p.LOC != null)
 			strNation.UpdateText(csLocale.Convert2ISOToLong(p.LOC), 0.0f);
 		// setup flag
 		csRanker.SetNationFlag(tLoc, p.LOC);

@@ -35,7 +35,7 @@ public class CeremonyTests : RestartTest
 			Run("wait 0.2");
 		Assert.Equal("Ceremony", host.Level);
 		Assert.Equal(csGame.MAX_STAR, csGame.nStar);			// the stars are filled
-		string s = Show();
+		string s = Until("text Title: ");
 		Assert.Contains("text Title: " + string.Format(csText.get(csText.Type.VICTORY_CEREMONY), 1), s);
 		Assert.Contains("text Info: " + csText.get(csText.Type.VICTORY_INFO).Replace("\n", "\\n"), s);
 		int back = csGame.GetParentLevel();

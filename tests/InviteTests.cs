@@ -73,7 +73,7 @@ public class InviteTests : ServerTest, IDisposable
 	int Match(Phone other, int opp)
 	{
 		Run("peer " + opp);
-		for (int i = 0; i < 50 && host.Level != "Ingame"; i++) Run("wait 0.1");
+		for (int i = 0; i < 50 && (host.Level != "Ingame" || host.Board == null); i++) Run("wait 0.1");
 		Assert.Equal("Ingame", host.Level);
 		Assert.True(host.Board.bPrivateGame);
 		other.Ready();

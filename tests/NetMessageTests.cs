@@ -93,4 +93,16 @@ public class NetMessageTests : MatchTest
 		Assert.Contains("turn: 12", Show());
 		Move(2, 5);
 	}
+
+	[Fact]
+	public void LeavingWhileTheOtherSideIsGoneCountsTheWinItsWaitWouldGive()
+	{
+		Match();
+		Play("23 22 45 35");
+		peer.Dispose();
+		Run("wait 0.5", "click Exit", "click DlgButton0", "wait 1");	// no 30 s wait
+		Assert.Equal("MainMenu", host.Level);
+		Assert.Equal(1, Result(gid));
+		Assert.Equal(0, csGame.nGameRID);
+	}
 }

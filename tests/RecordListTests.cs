@@ -98,8 +98,11 @@ public class RecordListTests : ServerTest, IDisposable
 		string fail = "alarm: " + csText.get(csText.Type.DLG_NETWORKFAIL);
 		Run("click Ranking", "wait 1");
 		Assert.Contains(fail, Until(fail));
+		string loc = csGame.my.LOC;
+		csGame.my.LOC = null;										// as before any login reply: no country
 		Run("wait 3", "click toMainMenu", "wait 1", "click RecordList", "wait 1");
 		string s = Until(fail);
+		csGame.my.LOC = loc;
 		Assert.Contains(fail, s);
 		Assert.Equal(0, Rows(s));
 		Run("wait 3", "click toMainMenu", "wait 1");
