@@ -263,6 +263,7 @@ public class RealTimeTests : MatchTest
 		Assert.StartsWith(T(csText.Type.DLG_CHOWIN_BYSCORE), Line("dialog: "));
 		Run("wait 0.5");
 		Assert.Equal(1, Result(gid));
+		for (int i = 0; i < 50 && csGame.my.Win == won; i++) Run("wait 0.1");	// my record comes with the next reply
 		Assert.Equal(won + 1, csGame.my.Win);
 		csTextFile rec = Get("records?rid=" + peer.Rid);
 		Assert.True(rec.readScene(2));
