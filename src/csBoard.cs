@@ -1436,7 +1436,7 @@ public class csBoard : csMobileHelper {
 			if (nAction == QUIT_TYPE.GIVEUP) {
 				ReportGameResult(p1.RID != csGame.my.RID, QUIT_TYPE.NO_DIALOG);
 			}
-		} else if (csGame.nGameRID != 0 && !IsReplay())		// the other has gone: as its 30 s would end
+		} else if (csGame.nGameRID != 0 && !IsReplay())		// the other has gone: leaving ends the game as its 30 s wait would
 			ReportGameResult(p1.RID == csGame.my.RID, QUIT_TYPE.GIVEUP);
 	}
 
